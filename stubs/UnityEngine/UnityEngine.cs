@@ -192,7 +192,8 @@ namespace UnityEngine
 	{
 		public static readonly List<GameObject> Live = new List<GameObject> ();
 		public static readonly Dictionary<string, System.Action> Scenes = new Dictionary<string, System.Action> ();
-		public static string Scene, next;
+		public static string Scene;
+		internal static string next;
 		static double time;
 		static readonly List<(MonoBehaviour owner, IEnumerator routine, double until)> routines = new ();
 		static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour> ();
@@ -228,10 +229,11 @@ namespace UnityEngine
 		{
 			time += seconds;
 			var now = Live.ToArray ();
-			foreach (var b in now.SelectMany (g => g.parts.OfType<MonoBehaviour> ()).ToArray ())
+			var behaviours = now.SelectMany (g => g.parts.OfType<MonoBehaviour> ()).ToArray ();
+			foreach (var b in behaviours)
 				if (b.gameObject.live && started.Add (b) && Call (b, "Start") is IEnumerator routine)
 					Run (b, routine);
-			foreach (var b in now.SelectMany (g => g.parts.OfType<MonoBehaviour> ()).ToArray ())
+			foreach (var b in behaviours)
 				if (b.gameObject.live)
 					Call (b, "Update");
 			foreach (var g in now.Where (g => g.live && g.GetComponent<Rigidbody2D> () != null)) {
