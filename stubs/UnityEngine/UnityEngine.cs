@@ -236,9 +236,10 @@ namespace UnityEngine
 			foreach (var b in behaviours)
 				if (b.gameObject.live)
 					Call (b, "Update");
-			foreach (var g in now.Where (g => g.live && g.GetComponent<Rigidbody2D> () != null)) {
-				var v = g.GetComponent<Rigidbody2D> ().velocity * (float)seconds;
-				g.transform.position = new Vector3 (g.transform.position.x + v.x, g.transform.position.y + v.y, 0);
+			foreach (var body in now.Where (g => g.live).Select (g => g.GetComponent<Rigidbody2D> ()).Where (b => b != null)) {
+				var v = body.velocity * (float)seconds;
+				var t = body.transform;
+				t.position = new Vector3 (t.position.x + v.x, t.position.y + v.y, 0);
 			}
 			foreach (var r in routines.ToArray ())
 				if (r.owner.gameObject.live && r.until <= time + 1e-6) {
