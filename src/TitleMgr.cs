@@ -12,6 +12,8 @@ public class TitleMgr : MonoBehaviour
 	public void OnPush(){
 		//プレイ開始のSEを再生する
 		StartSE.Play();
+		//シーンを読み込んでもSEが途切れないように残す
+		DontDestroyOnLoad(StartSE.gameObject);
 
 		//シーンを読み込む
 		SceneManager.LoadScene("Main");

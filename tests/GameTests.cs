@@ -54,6 +54,8 @@ public class GameTests
 		Do ("push");
 		Assert.Equal (1, Sounds ("StartSE"));
 		Assert.Equal ("Main", Engine.Scene);
+		// The sound's object outlives the title, so the sound is not cut off.
+		Assert.Contains (Example.Title.StartSE.gameObject, Engine.Live);
 	}
 
 	[Fact]

@@ -22,13 +22,16 @@ namespace UnityEngine
 
 		// The object is neither updated, found nor hit from now on; the frame's end takes it out.
 		public static void Destroy (Object obj) => ((GameObject)obj).live = false;
+
+		// The object stays when a scene loads.
+		public static void DontDestroyOnLoad (Object target) => ((GameObject)target).kept = true;
 	}
 
 	public class GameObject : Object
 	{
 		public string tag = "";
 		internal List<Component> parts = new List<Component> ();
-		internal bool live = true;
+		internal bool live = true, kept;
 
 		public GameObject (string name)
 		{
@@ -208,9 +211,9 @@ namespace UnityEngine
 
 		public static void Load (string scene)
 		{
-			foreach (var g in Live) g.live = false;
-			Live.Clear ();
-			routines.Clear ();
+			foreach (var g in Live) g.live = g.kept;
+			Live.RemoveAll (g => !g.live);
+			routines.RemoveAll (r => !r.owner.gameObject.live);
 			Scene = scene;
 			next = null;
 			Scenes[scene] ();
