@@ -35,6 +35,7 @@ public static class Example
 		};
 		Engine.Scenes["Main"] = BuildMain;
 		Input.held = false;
+		Engine.Live.ForEach (UnityEngine.Object.Destroy);
 		Engine.Load ("Title");
 	}
 

@@ -211,9 +211,8 @@ namespace UnityEngine
 
 		public static void Load (string scene)
 		{
-			foreach (var g in Live) g.live = g.kept;
+			foreach (var g in Live) g.live &= g.kept;
 			Live.RemoveAll (g => !g.live);
-			routines.RemoveAll (r => !r.owner.gameObject.live);
 			Scene = scene;
 			next = null;
 			Scenes[scene] ();
