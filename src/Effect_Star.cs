@@ -19,7 +19,7 @@ public class Effect_Star : MonoBehaviour
 		//プレハブを読み込んでセット
 		GameObject star = Resources.Load ("Prefabs/Star") as GameObject;
 		float velo = 10;
-        GameObject obj = (GameObject)Instantiate(star);
+        GameObject obj = Instantiate(star);
         obj.transform.localPosition = new Vector3(posX, posY, 0);
 
 		//Velocityを計算する

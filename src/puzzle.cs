@@ -112,7 +112,7 @@ public class puzzle : MonoBehaviour
 	{
 		for (var i = 0; i < count; i++) {
 			//指定座標にボールを生成
-			GameObject obj = Instantiate (ball_Prefab) as GameObject;
+			GameObject obj = Instantiate (ball_Prefab);
 
 			//Spriteをランダムに生成
 			Vector2 pos = obj.transform.position;
@@ -334,7 +334,7 @@ public class puzzle : MonoBehaviour
             //6個以上消し、なおかつボムで消していないとき
             if (removeCount > 5 && mode == 0 && (i == (removeCount-1)))
             {
-                GameObject obj = Instantiate(bomb_Prefab) as GameObject;
+                GameObject obj = Instantiate(bomb_Prefab);
                 obj.name = "Bomb";
                 obj.transform.position = ball.transform.position;
             }

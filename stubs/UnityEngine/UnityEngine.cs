@@ -11,13 +11,14 @@ namespace UnityEngine
 	{
 		public string name;
 
-		public static Object Instantiate (Object original)
+		// As in Unity, the copy comes back as the type of the original.
+		public static T Instantiate<T> (T original) where T : Object
 		{
-			var source = (GameObject)original;
+			var source = original as GameObject;
 			var copy = new GameObject (source.name + "(Clone)") { tag = source.tag };
 			copy.parts.Clear ();
 			foreach (var part in source.parts) copy.Add (part.Copy ());
-			return copy;
+			return copy as T;
 		}
 
 		// The object is neither updated, found nor hit from now on; the frame's end takes it out.
