@@ -124,8 +124,7 @@ public class puzzle : MonoBehaviour
 			obj.transform.Rotate(0, 0, Random.Range(-60, 60));
 			int spriteID = Random.Range (0, 5);
 			obj.name = "Ball" + spriteID;
-			SpriteRenderer ballTexture = obj.GetComponent<SpriteRenderer> ();
-			ballTexture.sprite = ball_sprite [spriteID];
+			obj.GetComponent<SpriteRenderer> ().sprite = ball_sprite [spriteID];
 
 			//ボールを生成後、少し待つ
 			yield return new WaitForSeconds(0.05f);
@@ -229,8 +228,7 @@ public class puzzle : MonoBehaviour
 
 		//リストへ追加した時にコライダーを取得
 		if (hit.collider != null) {
-			GameObject hitObj = hit.collider.gameObject;
-			return hitObj;
+			return hit.collider.gameObject;
 		}
 
 		return null;
@@ -267,11 +265,9 @@ public class puzzle : MonoBehaviour
 		GameObject overObj = GetCurrentHitCollider ();
 
 		if (overObj != null && overObj.name.IndexOf ("Ball") > -1) {
-			string overName = overObj.name;
-
 			//アンダーバーをつけない状態で比較する
 			//ドラッグ中に選択したボールがStartIDと同じか確認
-			if (overName == currentName && lastBall != overObj) {
+			if (overObj.name == currentName && lastBall != overObj) {
 				//最後に選択したオブジェクトとの距離を計算する
 				float distance = Vector2.Distance (lastBall.transform.position, overObj.transform.position);
 
@@ -412,8 +408,7 @@ public class puzzle : MonoBehaviour
 	//スコアを計算する
 	private int CalcScore (int num)
 	{
-		int score = 50 * num * (num + 1) - 300;
-		return score;
+		return 50 * num * (num + 1) - 300;
 	}
 
 	public void PushResetButton(){
